@@ -4,6 +4,11 @@ using System;
 namespace TeltaTro.MelsaNex.Interop
 {
     /// <summary>
+    /// Handles TeltaTroApplication.MenuItemClick.
+    /// </summary>
+    public delegate void MenuItemClickEventHandler(object sender, MenuItemClickEventArgs e);
+
+    /// <summary>
     /// A class representing the arguments to the MenuItemClickEventHandler.
     /// </summary>
     public class MenuItemClickEventArgs : System.EventArgs

@@ -4,6 +4,16 @@ using System;
 namespace TeltaTro.MelsaNex.Interop
 {
     /// <summary>
+    /// Handles TeltaTroApplication.StatusBarTextChanged.
+    /// </summary>
+    public delegate void StatusBarTextChangedEventHandler(object sender, StatusBarTextChangedEventArgs e);
+
+    /// <summary>
+    /// Handles TeltaTroApplication.WindowContentsChanged.
+    /// </summary>
+    public delegate void WindowContentsChangedEventHandler(object sender, WindowContentsChangedEventArgs e);
+
+    /// <summary>
     /// A class representing the arguments to the StatusBarTextChangedEventHandler
     /// </summary>
     public class StatusBarTextChangedEventArgs : System.EventArgs
