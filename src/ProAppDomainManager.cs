@@ -106,7 +106,7 @@ namespace TeltaTro.MelsaNex.Interop
 
         /// <summary>
         /// Runs in the creating domain. The redirects have to be attached to the setup before
-        /// base.CreateDomain, because a domain's configuration is fixed when the domain is created.
+        /// CreateDomainHelper, because a domain's configuration is fixed when the domain is created.
         /// </summary>
         public override AppDomain CreateDomain(string friendlyName, Evidence securityInfo, AppDomainSetup appDomainInfo)
         {
@@ -131,8 +131,8 @@ namespace TeltaTro.MelsaNex.Interop
             string directory = codeBase.Substring(0, codeBase.LastIndexOf("/") + 1);
             appDomainInfo.SetConfigurationBytes(GetConfigBytes(AssemblyNames, version, directory, keyToken));
 
-            // Let the base class create the new domain
-            AppDomain domain = base.CreateDomain(friendlyName, securityInfo, appDomainInfo);
+            // Let the base class's helper create the new domain
+            AppDomain domain = CreateDomainHelper(friendlyName, securityInfo, appDomainInfo);
 
             // The new domain must be managed by this same type, or the cast throws.
             var proDomain = (ProAppDomainManager)domain.DomainManager;
@@ -554,7 +554,7 @@ namespace TeltaTro.MelsaNex.Interop
 
         internal object TeltaTroApplicationInstance { get; set; }
 
-        internal bool IsNewUx { get; set; }
+        internal bool IsNewUx { get { return global::MelsaNex.RunTimeConditionalCodeInfo.NewUx; } set { global::MelsaNex.RunTimeConditionalCodeInfo.NewUx = value; } }
         #region Private Helpers
         /// <summary>
         /// Locate the assembly specified, where assemblyName might be a 

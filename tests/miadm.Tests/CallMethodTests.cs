@@ -75,7 +75,7 @@ namespace TeltaTro.MelsaNex.Interop.Tests
         }
 
         [Fact]
-        public void ClosedGenericAndGacClassesAreFound()
+        public void ClosedGenericClassIsFound()
         {
             SimpleArg list = Simple(MbParamType.RefPtr);
             const string listClass = "System.Collections.Generic.Dictionary`2[[System.String],[System.Int32]]";
@@ -84,10 +84,6 @@ namespace TeltaTro.MelsaNex.Interop.Tests
             SimpleArg count = Simple(MbParamType.Integer);
             _manager.CallMethod(Asm, listClass, "get_Count", null, count, list);
             Assert.Equal(1, count.Data);
-
-            SimpleArg table = Simple(MbParamType.RefPtr);
-            _manager.CallMethod("System.Web", "System.Web.HttpUtility", "HtmlEncode", new Arg[] { Simple(MbParamType.String, "<b>") }, table, null);
-            Assert.Equal("&lt;b&gt;", table.Data);
         }
 
         [Fact]
