@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace TeltaTro.MelsaNex.Interop
 {
     /// <summary>
     /// Exception thrown when using a DockWindow that no longer exists
     /// </summary>
+    [Serializable]
     public class MiDockSystemInvalidWindowException : ApplicationException
     {
         /// <summary>
@@ -23,11 +25,24 @@ namespace TeltaTro.MelsaNex.Interop
             // DockWindow whose call failed. No message or inner exception is set.
             Id = id;
         }
+
+        protected MiDockSystemInvalidWindowException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            Id = info.GetInt32("Id");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Id", Id);
+        }
     }
 
     /// <summary>
     /// Exception thrown when no DockManager object has been created
     /// </summary>
+    [Serializable]
     public class MiDockSystemNotInitializedException : ApplicationException
     {
         /// <summary>
@@ -38,11 +53,16 @@ namespace TeltaTro.MelsaNex.Interop
         {
         }
 
+        protected MiDockSystemNotInitializedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
     }
 
     /// <summary>
     /// An exception that is thrown when an exception occurs while initializing the DockWindow sytem.
     /// </summary>
+    [Serializable]
     public class MiDockSystemInitializationException : ApplicationException
     {
         /// <summary>
@@ -52,11 +72,17 @@ namespace TeltaTro.MelsaNex.Interop
             : base()
         {
         }
+
+        protected MiDockSystemInitializationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
     }
 
     /// <summary>
     /// Exception thrown by the Dock Manager library when a new window can not be created
     /// </summary>
+    [Serializable]
     public class MiDockSystemCreateWindowException : ApplicationException
     {
         /// <summary>
@@ -75,11 +101,24 @@ namespace TeltaTro.MelsaNex.Interop
             // DockWindow whose call reported the failure.
             Id = id;
         }
+
+        protected MiDockSystemCreateWindowException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            Id = info.GetInt32("Id");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Id", Id);
+        }
     }
 
     /// <summary>
     /// Exception thrown when an unknown exception occurs in the backend Dock Manager library
     /// </summary>
+    [Serializable]
     public class MiDockSystemUnknownException : ApplicationException
     {
         /// <summary>
@@ -87,6 +126,11 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         public MiDockSystemUnknownException()
             : base()
+        {
+        }
+
+        protected MiDockSystemUnknownException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }

@@ -30,5 +30,20 @@ namespace SampleAddIn
             TeltaTroApplication application = InteropServices.TeltaTroApplication;
             return string.Format("{0} {1}, new UI: {2}", application.Name, application.Version, RunTimeConditionalCodeInfo.NewUx);
         }
+
+        /// <summary>
+        /// Docks the window of the given handle with a title, reports it and hands it back.
+        /// </summary>
+        public static string ShowDocked(int hwnd, string title)
+        {
+            TeltaTroApplication application = InteropServices.TeltaTroApplication;
+            DockWindow window = application.RegisterDockWindow(new System.IntPtr(hwnd));
+            window.Title = title;
+            window.Dock(DockPosition.Left, 300, 200);
+            string report = string.Format("window {0}: {1}, docked {2}, {3}x{4}",
+                window.id, window.Title, window.DockPosition, window.DockSizeCX, window.DockSizeCY);
+            application.UnregisterDockWindow(window);
+            return report;
+        }
     }
 }

@@ -14,6 +14,8 @@ namespace TeltaTroPro
         private const int EvalFailed = 1;
         private static readonly AssemblyName OwnName = typeof(Application).Assembly.GetName();
         private readonly Dictionary<IntPtr, int> _callbacks = new Dictionary<IntPtr, int>();
+        private readonly List<HostDockWindow> _dockWindows = new List<HostDockWindow>();
+        private int _lastDockWindowId;
 
         public void Do(string command)
         {
@@ -46,14 +48,19 @@ namespace TeltaTroPro
 
         public string LastErrorMessage { get; private set; } = "";
 
+        /// <summary>The dock windows registered and not yet unregistered.</summary>
+        public IEnumerable<HostDockWindow> DockWindows { get { return _dockWindows; } }
+
         public object RegisterDockWindow(int hwnd, int domainId)
         {
-            throw new NotImplementedException();
+            var dockWindow = new HostDockWindow(this, ++_lastDockWindowId, hwnd, domainId);
+            _dockWindows.Add(dockWindow);
+            return dockWindow;
         }
 
         public void UnregisterDockWindow(IDockWindow dockWindow)
         {
-            throw new NotImplementedException();
+            _dockWindows.Remove((HostDockWindow)dockWindow);
         }
 
         public void RegisterCallback(IntPtr callbackObject)
