@@ -554,6 +554,9 @@ namespace TeltaTro.MelsaNex.Interop
 
         internal object TeltaTroApplicationInstance { get; set; }
 
+        /// <summary>
+        /// Kept in RunTimeConditionalCodeInfo.NewUx, so add-ins in this domain see the same value.
+        /// </summary>
         internal bool IsNewUx { get { return global::MelsaNex.RunTimeConditionalCodeInfo.NewUx; } set { global::MelsaNex.RunTimeConditionalCodeInfo.NewUx = value; } }
         #region Private Helpers
         /// <summary>
