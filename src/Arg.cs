@@ -367,7 +367,7 @@ namespace TeltaTro.MelsaNex.Interop
                     {
                         // GetConstructor only returns a constructor with exactly Members.Length
                         // parameters, so i indexes both arrays.
-                        if (pmInfo[i].ParameterType.FullName == "System.UIntPtr")
+                        if (pmInfo[i].ParameterType.FullName == "System.UIntPtr" || pmInfo[i].ParameterType.FullName == "System.UIntPtr&")
                         {
                             aList.Add(IntPtrConversion.GetUIntPtr((IntPtr)Members[i].GetObject(pmInfo[i].ParameterType)));
                         }

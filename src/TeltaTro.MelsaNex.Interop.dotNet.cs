@@ -163,13 +163,16 @@ namespace TeltaTro.MelsaNex.Interop
 			ConstructorInfo[] foundConstructors = type.GetConstructors();
             
 			// Every constructor is tried, and the loop stops only on an exact match. Otherwise
-			// foundConstructor is left at the last one tried. So after a Maybe on an earlier
-			// constructor, a later No constructor can be the one actually used.
+			// the first constructor that matched loosely (Maybe) is the one used.
 			foreach (ConstructorInfo constructor in foundConstructors)
 			{
-				foundConstructor = constructor;
-				ParameterInfo[] methodParams = foundConstructor.GetParameters();
-				isMatch = ArgsMatch(args, methodParams);
+				ParameterInfo[] methodParams = constructor.GetParameters();
+				ParametersMatch match = ArgsMatch(args, methodParams);
+				if (match == ParametersMatch.Yes || match == ParametersMatch.Maybe && isMatch == ParametersMatch.No)
+				{
+					foundConstructor = constructor;
+					isMatch = match;
+				}
 				if (isMatch == ParametersMatch.Yes)
 					break;
 			}
@@ -663,10 +666,10 @@ namespace TeltaTro.MelsaNex.Interop
                                                 break;
                                             case MbParamType.IntPtr:
                                                 {
-                                                    // IntPtr members come back as an object array, and
-                                                    // its runtime type name decides whether each element
-                                                    // is unboxed as UIntPtr or as IntPtr.
-                                                    object[] arry = objs[i] as object[];
+                                                    // IntPtr members come back as an IntPtr or UIntPtr
+                                                    // array, and its runtime type name decides whether
+                                                    // each element is unboxed as UIntPtr or as IntPtr.
+                                                    Array arry = objs[i] as Array;
                                                     if (arry != null)
                                                         for (int j = 0; j < cnt; j++)
                                                         {
@@ -674,9 +677,9 @@ namespace TeltaTro.MelsaNex.Interop
                                                             if (sa != null)
                                                             {
                                                                 if (objs[i].GetType().FullName == "System.UIntPtr[]")
-                                                                    sa.Data = (UIntPtr)arry[j];
+                                                                    sa.Data = (UIntPtr)arry.GetValue(j);
                                                                 else
-                                                                    sa.Data = (IntPtr)arry[j];
+                                                                    sa.Data = (IntPtr)arry.GetValue(j);
                                                             }
                                                         }
                                                 }

@@ -113,6 +113,8 @@ namespace TeltaTro.MelsaNex.Interop
             if ((int)required == 0)
             {          
                _teltatro.UnregisterCallback(_teltatroCallbackIDisp);
+                Marshal.Release(_teltatroCallbackIDisp);
+                _teltatroCallbackIDisp = System.IntPtr.Zero;
                 _teltatroCallback = null;
             }
             else

@@ -34,6 +34,9 @@ namespace TeltaTro.MelsaNex.Interop.Tests
             Assert.Equal(8, Call("Add", counter, Simple(MbParamType.Integer, 3)));
             Assert.Equal("8 0.5 True x", Call("Describe", null, Simple(MbParamType.Integer, 8),
                 Simple(MbParamType.Float, 0.5), Simple(MbParamType.Logical, true), Simple(MbParamType.String, "x")));
+            // Counter(Point) matches loosely and the last constructor, Counter(int), not at all.
+            var point = new StructArg { Members = new Arg[] { Simple(MbParamType.Integer, 3), Simple(MbParamType.Integer, 4) } };
+            Assert.Equal(12, Call("get_Value", Simple(MbParamType.RefPtr, Call("Ctor_CreateInstance", null, point))));
         }
 
         [Fact]
@@ -48,6 +51,11 @@ namespace TeltaTro.MelsaNex.Interop.Tests
                 Members = new Arg[] { Simple(MbParamType.Integer, 1), Simple(MbParamType.Integer, 5) } };
             Call("Double", null, values);
             Assert.Equal(new object[] { 2, 10 }, Array.ConvertAll(values.Members, m => ((SimpleArg)m).Data));
+            var pointers = new ArrayArg { MemberParamType = MbParamType.IntPtr, Members = new Arg[] { Simple(MbParamType.IntPtr, new IntPtr(1)) } };
+            Call("Shift", null, pointers);
+            Assert.Equal(new IntPtr(2), ((SimpleArg)pointers.Members[0]).Data);
+            Call("ShiftUnsigned", null, pointers);
+            Assert.Equal(new UIntPtr(3), ((SimpleArg)pointers.Members[0]).Data);
 
             var point = new StructArg { Members = new Arg[] { Simple(MbParamType.Integer, 3), Simple(MbParamType.Integer, 4) } };
             Assert.Equal(12, Call("Area", null, point));

@@ -16,6 +16,7 @@ namespace TeltaTro.MelsaNex.Interop.Tests
     public class Counter
     {
         public Counter() { }
+        public Counter(Point p) { Value = p.X * p.Y; }
         public Counter(int start) { Value = start; }
 
         public int Value { get; set; }
@@ -31,6 +32,8 @@ namespace TeltaTro.MelsaNex.Interop.Tests
         }
         public static void Twice(ref int value, ref string text) { value *= 2; text += text; }
         public static void Double(int[] values) { for (int i = 0; i < values.Length; i++) values[i] *= 2; }
+        public static void Shift(IntPtr[] values) { for (int i = 0; i < values.Length; i++) values[i] += 1; }
+        public static void ShiftUnsigned(UIntPtr[] values) { for (int i = 0; i < values.Length; i++) values[i] += 1; }
         public static int Area(Point p) { return p.X * p.Y; }
         public static string Name(Color c) { return c.ToString(); }
         public static int ValueOf(Counter c) { return c.Value; }
