@@ -76,15 +76,15 @@ namespace TeltaTro.MelsaNex.Interop
     /// An assembly was built against a newer miadm than the one loaded.
     /// </summary>
     [Serializable]
-    public class MiMiamdVersionException : MiException
+    public class MiMiadmVersionException : MiException
     {
-        public MiMiamdVersionException(string assemblyName, string referencedVersion)
+        public MiMiadmVersionException(string assemblyName, string referencedVersion)
             : base(string.Format("Assembly '{0}' references miadm version {1}, which is newer than the one loaded",
                 assemblyName, referencedVersion))
         {
         }
 
-        protected MiMiamdVersionException(SerializationInfo info, StreamingContext context)
+        protected MiMiadmVersionException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
         }

@@ -614,7 +614,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 if (miadmName.Name == assemName.Name && miadmName.Version < assemName.Version)
                 {
-                    throw new MiMiamdVersionException(
+                    throw new MiMiadmVersionException(
                         assem.GetName().Name,
                         assemName.Version.ToString());
                 }
