@@ -15,7 +15,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             // The wrapper keeps the native object for its whole life. Every member below forwards
             // to it and, except id, then checks the native error code.
-            _internalDockWindow = dockWindow;
+            InternalDockWindow = dockWindow;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 // id never calls CheckForErrors, and CheckForErrors reads id to build its
                 // exceptions. Adding a check here would recurse whenever an error code is set.
-                return _internalDockWindow.id;
+                return InternalDockWindow.id;
             }
         }
 
@@ -40,7 +40,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 // The value is read before the check, so a call that sets a known dock-system
                 // error code throws instead of returning a value.
-                string ret = _internalDockWindow.Title;
+                string ret = InternalDockWindow.Title;
                 CheckForErrors();
                 return ret;
             }
@@ -48,7 +48,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 // The error check must follow the call, because it reads the error code that this
                 // call left behind.
-                _internalDockWindow.Title = value;
+                InternalDockWindow.Title = value;
                 CheckForErrors();
             }
         }
@@ -60,7 +60,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                bool ret = _internalDockWindow.Pinned;
+                bool ret = InternalDockWindow.Pinned;
                 CheckForErrors();
                 return ret;
             }
@@ -71,7 +71,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         public void Pin()
         {
-            _internalDockWindow.Pin();
+            InternalDockWindow.Pin();
             CheckForErrors();
         }
 
@@ -80,7 +80,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         public void Close()
         {
-            _internalDockWindow.Close();
+            InternalDockWindow.Close();
             CheckForErrors();
         }
 
@@ -91,7 +91,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                bool ret = _internalDockWindow.Closed;
+                bool ret = InternalDockWindow.Closed;
                 CheckForErrors();
                 return ret;
             }
@@ -104,7 +104,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                bool ret = _internalDockWindow.Floating;
+                bool ret = InternalDockWindow.Floating;
                 CheckForErrors();
                 return ret;
             }
@@ -118,7 +118,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </remarks>
         public void Activate()
         {
-            _internalDockWindow.Activate();
+            InternalDockWindow.Activate();
             CheckForErrors();
         }
         
@@ -129,7 +129,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                bool ret = _internalDockWindow.Active;
+                bool ret = InternalDockWindow.Active;
                 CheckForErrors();
                 return ret;
             }
@@ -146,7 +146,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </remarks>
         public void Dock(DockPosition dockPosition, int cx, int cy)
         {
-            _internalDockWindow.Dock(dockPosition, cx, cy);
+            InternalDockWindow.Dock(dockPosition, cx, cy);
             CheckForErrors();
         }
 
@@ -162,7 +162,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </remarks>
         public void Float(int left, int top, int right, int bottom)
         {
-            _internalDockWindow.Float(left, top, right, bottom);
+            InternalDockWindow.Float(left, top, right, bottom);
             CheckForErrors();
         }
 
@@ -173,7 +173,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                DockPosition ret = _internalDockWindow.DockPosition;
+                DockPosition ret = InternalDockWindow.DockPosition;
                 CheckForErrors();
                 return ret;
             }
@@ -186,7 +186,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                int ret = _internalDockWindow.DockSizeCX;
+                int ret = InternalDockWindow.DockSizeCX;
                 CheckForErrors();
                 return ret;
             }
@@ -199,7 +199,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             get
             {
-                int ret = _internalDockWindow.DockSizeCY;
+                int ret = InternalDockWindow.DockSizeCY;
                 CheckForErrors();
                 return ret;
             }
@@ -216,7 +216,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             // The host fills all four values as out parameters. Whatever the caller passes in is
             // overwritten and never reaches the host.
-            _internalDockWindow.FloatSize(out left, out top, out right, out bottom);
+            InternalDockWindow.FloatSize(out left, out top, out right, out bottom);
             CheckForErrors();
         }
 
@@ -237,7 +237,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// Internal so the proxy can hand the native object back to the host on unregister. The
         /// private setter means only the constructor assigns it.
         /// </summary>
-        internal IDockWindow _internalDockWindow
+        internal IDockWindow InternalDockWindow
         {
             get;
             private set;
@@ -255,7 +255,7 @@ namespace TeltaTro.MelsaNex.Interop
             const int ERR_DOCKSYSTEM_NOT_INITIALIZED = 1722;
             const int ERR_DOCKSYSTEM_UNKNOWN_ERROR = 1725;
 
-            switch (_internalDockWindow.LastErrorCode)
+            switch (InternalDockWindow.LastErrorCode)
             {
                 case ERR_MI_DOCKSYSTEM_CREATE_WINDOW_FAILED:
                     // Only the create-window and invalid-window exceptions carry this window's id.

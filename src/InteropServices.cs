@@ -54,7 +54,7 @@ namespace TeltaTro.MelsaNex.Interop
 
                 // Returns the stored pointer as is. This getter adds no COM reference, so callers
                 // must not release it.
-                return domManager._dispatch;
+                return domManager.Dispatch;
             }
         }
     }

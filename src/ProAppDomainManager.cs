@@ -47,7 +47,7 @@ namespace TeltaTro.MelsaNex.Interop
         // The one instance of the TraceSource object shared by all MapBasic objects.  Once this
         // object is created, any change made to its configuration (eg Switch level) is immediately 
         // reflected in its function.
-        private static TraceSource _domainTraceSourceField;
+        private static TraceSource _domainTraceSource;
 
         private MethodInvoker _mInvoker;
 
@@ -77,16 +77,16 @@ namespace TeltaTro.MelsaNex.Interop
         /// Id of the top-level domain this domain descends from. A domain created from the default
         /// domain owns itself, and deeper domains inherit their creator's value.
         /// </summary>
-        internal int _ownerDomainId { get; set; }
+        internal int OwnerDomainId { get; set; }
         #endregion
 
         #region Statics TraceSource objects and method to get them
-        private static TraceSource _domainTraceSource
+        private static TraceSource DomainTraceSource
         {
             get
             {
-                return _domainTraceSourceField ??
-                        (_domainTraceSourceField = new TraceSource("DomainTraceSource"));
+                return _domainTraceSource ??
+                        (_domainTraceSource = new TraceSource("DomainTraceSource"));
             }
         }
 
@@ -110,7 +110,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         public override AppDomain CreateDomain(string friendlyName, Evidence securityInfo, AppDomainSetup appDomainInfo)
         {
-            _domainTraceSource.TraceInformation("ProAppDomainManager.CreatedDomain:  current friendlyName={0}, new friendlyName={1}",
+            DomainTraceSource.TraceInformation("ProAppDomainManager.CreatedDomain:  current friendlyName={0}, new friendlyName={1}",
                 AppDomain.CurrentDomain.FriendlyName, friendlyName);
 
             if (appDomainInfo == null)
@@ -143,14 +143,14 @@ namespace TeltaTro.MelsaNex.Interop
             // of its top-level ancestor.
             if (AppDomain.CurrentDomain.IsDefaultAppDomain())
             {
-                proDomain._ownerDomainId = domain.Id;
+                proDomain.OwnerDomainId = domain.Id;
 
                 // Throws if the default domain is managed by another type. A null manager is
                 // tolerated.
                 var executingDomainManager = (ProAppDomainManager)AppDomain.CurrentDomain.DomainManager;
-                if (executingDomainManager != null && executingDomainManager._dispatch != IntPtr.Zero)
+                if (executingDomainManager != null && executingDomainManager.Dispatch != IntPtr.Zero)
                 {
-                    proDomain._dispatch = executingDomainManager._dispatch;
+                    proDomain.Dispatch = executingDomainManager.Dispatch;
                     if (executingDomainManager.IsNewUx)
                     {
                         proDomain.TeltaTroApplicationInstance = executingDomainManager.TeltaTroApplicationInstance;
@@ -159,16 +159,16 @@ namespace TeltaTro.MelsaNex.Interop
                 }
                 // The proxy is created once, from the first available dispatch pointer, and later
                 // domains reuse it.
-                if (TeltaTroApplicationProxy == null && proDomain._dispatch != IntPtr.Zero)
+                if (TeltaTroApplicationProxy == null && proDomain.Dispatch != IntPtr.Zero)
                 {
-                    TeltaTroApplicationProxy = new TeltaTroApplicationProxy(proDomain._dispatch);
+                    TeltaTroApplicationProxy = new TeltaTroApplicationProxy(proDomain.Dispatch);
                 }
             }
             else
             {
                 // Used to track which domain owns the app domain so we can tie them together during the creation 
                 // and unloading processes
-                proDomain._ownerDomainId = _ownerDomainId;
+                proDomain.OwnerDomainId = OwnerDomainId;
             }
             // Required for when the application is terminated without having all app domains.  The Proxy will remove
             // or invalidate the application reference for all uncreated domains. 
@@ -176,7 +176,7 @@ namespace TeltaTro.MelsaNex.Interop
 
             // Tell the native code about this domain
             if (_unmanagedHost != null)
-                _unmanagedHost.RegisterDomain(proDomain._ownerDomainId, domain.Id);
+                _unmanagedHost.RegisterDomain(proDomain.OwnerDomainId, domain.Id);
 
             return domain;
         }
@@ -200,7 +200,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// </summary>
         public override void InitializeNewDomain(AppDomainSetup appDomainInfo)
         {
-            _domainTraceSource.TraceInformation("ProAppDomainManager.InitializeNewDomain: domain name={0}", AppDomain.CurrentDomain.FriendlyName);
+            DomainTraceSource.TraceInformation("ProAppDomainManager.InitializeNewDomain: domain name={0}", AppDomain.CurrentDomain.FriendlyName);
 
             // Causes the runtime to hand this manager to the unmanaged host, which then calls
             // SetUnmanagedHost and SetIDispatch.
@@ -455,7 +455,7 @@ namespace TeltaTro.MelsaNex.Interop
         {
             // Steps run in this order: load the assembly, check its miadm reference, resolve the
             // type, resolve the target object, then dispatch.
-            _domainTraceSource.TraceInformation("ProAppDomainManager.CallMethod: " +
+            DomainTraceSource.TraceInformation("ProAppDomainManager.CallMethod: " +
             "domain name={0}, assemblyName={1}, className={2}, methodname={3} ", 
             AppDomain.CurrentDomain.FriendlyName, assemblyName, className, methodName);
 
@@ -543,14 +543,14 @@ namespace TeltaTro.MelsaNex.Interop
 
         void IManagedHost.SetIDispatch(IntPtr iDisp)
         {
-            _dispatch = iDisp;
+            Dispatch = iDisp;
         }
 
         /// <summary>
         /// Stays IntPtr.Zero until the host calls SetIDispatch. CreateDomain only propagates the
         /// pointer when it is set.
         /// </summary>
-        internal IntPtr _dispatch { get; private set; }
+        internal IntPtr Dispatch { get; private set; }
 
         internal object TeltaTroApplicationInstance { get; set; }
 
@@ -568,7 +568,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// <returns>The loaded Assembly</returns>
         static private Assembly LoadAssembly(string assemblyName)
         {
-            _domainTraceSource.TraceInformation("ProAppDomainManager.LoadAssembly: domain name={0}, assemblyName={1}",
+            DomainTraceSource.TraceInformation("ProAppDomainManager.LoadAssembly: domain name={0}, assemblyName={1}",
           AppDomain.CurrentDomain.FriendlyName, assemblyName);
 
             string simpleName;
@@ -677,7 +677,7 @@ namespace TeltaTro.MelsaNex.Interop
         /// <param name="args"></param>
         private void OnAssemblyLoad(object sender, AssemblyLoadEventArgs args)
         {
-            _domainTraceSource.TraceInformation("ProAppDomainManager.OnAssemblyLoad: domain name={0}, assembly name={1}",
+            DomainTraceSource.TraceInformation("ProAppDomainManager.OnAssemblyLoad: domain name={0}, assembly name={1}",
                 AppDomain.CurrentDomain.FriendlyName, args.LoadedAssembly.FullName);
 
             if (_unmanagedHost != null)

@@ -91,7 +91,7 @@ namespace TeltaTro.MelsaNex.Interop
             // DockWindow does not override Equals, so removal is by reference. A window not in the
             // list is skipped silently, and the host is still asked to unregister it.
             _dockWindows.Remove(dockWindow);
-            IDockWindow internalWindow = dockWindow._internalDockWindow;
+            IDockWindow internalWindow = dockWindow.InternalDockWindow;
             _teltatro.UnregisterDockWindow(internalWindow);
         }
 

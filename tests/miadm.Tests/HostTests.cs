@@ -24,8 +24,8 @@ namespace TeltaTro.MelsaNex.Interop.Tests
             int id = _host.AddIn.Id;
             Assert.Contains(id, _host.UnmanagedHost.Domains[id]);
             ProAppDomainManager addIn = _host.AddInManager;
-            Assert.NotEqual(IntPtr.Zero, addIn._dispatch);
-            Assert.Equal(_host.Manager._dispatch, addIn._dispatch);
+            Assert.NotEqual(IntPtr.Zero, addIn.Dispatch);
+            Assert.Equal(_host.Manager.Dispatch, addIn.Dispatch);
             Assert.True(addIn.IsNewUx);
             Assert.NotNull(addIn.TeltaTroApplicationInstance);
             Assert.NotNull(addIn.TeltaTroApplicationProxy);
@@ -56,7 +56,7 @@ namespace TeltaTro.MelsaNex.Interop.Tests
             TeltaTroPro.Application app = _host.Application;
             Assert.Equal(new[] { "3", app.Name, app.FullName, app.Version, "" }, seen.Take(5));
             Assert.NotEqual("0", seen[5]);
-            Assert.Equal(new[] { "True", _host.Manager._dispatch.ToString(), "True", _host.AddIn.Id.ToString() }, seen.Skip(6));
+            Assert.Equal(new[] { "True", _host.Manager.Dispatch.ToString(), "True", _host.AddIn.Id.ToString() }, seen.Skip(6));
         }
 
         [Fact]
