@@ -344,7 +344,7 @@ namespace TeltaTro.MelsaNex.Interop
             // runs on a copy. The copy has the flag, so this recursion stops after one step.
             if (!_bCreatedInManaged)
             {
-                StructArg structArg = new StructArg((ComplexArg)this); // Clone the struct so we can use advancing members data pointer.
+                StructArg structArg = new StructArg(this); // Clone the struct so we can use advancing members data pointer.
                 return structArg.GetObject(t);
             }
 
@@ -357,7 +357,7 @@ namespace TeltaTro.MelsaNex.Interop
                 // Returns the first public constructor whose arity and per-parameter types match
                 // the members.
                 ConstructorInfo ci = GetConstructor(t);
-                if (ci != (ConstructorInfo)null)
+                if (ci != null)
                 {
                     ParameterInfo[] pmInfo = ci.GetParameters();
 
@@ -423,7 +423,7 @@ namespace TeltaTro.MelsaNex.Interop
             }
 
             ConstructorInfo[] ciArray;
-            if (t != (Type)null)
+            if (t != null)
             {
                 // GetConstructors lists only public instance constructors.
                 ciArray = t.GetConstructors();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.CSharp.RuntimeBinder;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -282,11 +281,9 @@ namespace TeltaTro.MelsaNex.Interop
 
                 foreach (var obj in _clrObjectList)
                 {
-                    dynamic transp = obj.Value;
-
                     // Only transparent proxies are disconnected. Local objects are just dropped
                     // from the list.
-                    if (transp != null && obj.Value is MarshalByRefObject && RemotingServices.IsTransparentProxy(obj.Value as MarshalByRefObject))
+                    if (obj.Value is MarshalByRefObject && RemotingServices.IsTransparentProxy(obj.Value as MarshalByRefObject))
                         RemotingServices.Disconnect(obj.Value as MarshalByRefObject);
                 }
             }

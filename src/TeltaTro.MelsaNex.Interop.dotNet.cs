@@ -37,7 +37,7 @@ namespace TeltaTro.MelsaNex.Interop
 			int numArgs = args == null ? 0 : args.Length;
 			// For an interface, Type.GetMethods does not return members declared on base
 			// interfaces, so the full inheritance tree is walked instead.
-			MethodInfo[] reflectedMethodsInfo = t.IsInterface ? GetAllMethods(t).ToArray<MethodInfo>() : t.GetMethods();
+			MethodInfo[] reflectedMethodsInfo = t.IsInterface ? GetAllMethods(t).ToArray() : t.GetMethods();
 
 			for(int i = 0; i < reflectedMethodsInfo.Length; i++)
 			{
@@ -57,11 +57,11 @@ namespace TeltaTro.MelsaNex.Interop
 					switch(match)
 					{
                         case ParametersMatch.Yes:
-							foundMethod = (MethodInfo) reflectedMethodsInfo[i];
+							foundMethod = reflectedMethodsInfo[i];
 							break;
                         case ParametersMatch.Maybe:
 							if(foundMethod == null)
-								foundMethod = (MethodInfo) reflectedMethodsInfo[i];
+								foundMethod = reflectedMethodsInfo[i];
 							else
 								throw new MiAmbiguousCallException(methodName);
 							break;
@@ -564,7 +564,7 @@ namespace TeltaTro.MelsaNex.Interop
                         }
                         else
                         {
-                            o = (object)argumnt.GetObject(typeReq);
+                            o = argumnt.GetObject(typeReq);
                         }
                     }
                     objAry.Add(o);

@@ -41,8 +41,7 @@ namespace TeltaTro.MelsaNex.Interop
             {
                 // Remove the event handler subscription only if we are on the creation
                 // thread, since this involves a cross-proces call.
-                int procGetThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-                if (procGetThreadId == _creationThreadId) 
+                if (System.Threading.Thread.CurrentThread.ManagedThreadId == _creationThreadId) 
                 {                    
                     // On any other thread the host registration is left in place. Only the local
                     // delegate stores below are cleared.

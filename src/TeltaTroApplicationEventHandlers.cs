@@ -110,7 +110,7 @@ namespace TeltaTro.MelsaNex.Interop
             CallbackEvents required = GetCallbackEvents();
             // Once no store has handlers left, the callback is unregistered and dropped. The next
             // subscription then creates and registers a new one.
-            if ((int)required == 0)
+            if (required == CallbackEvents.None)
             {          
                _teltatro.UnregisterCallback(_teltatroCallbackIDisp);
                 Marshal.Release(_teltatroCallbackIDisp);
