@@ -397,9 +397,9 @@ namespace TeltaTro.MelsaNex.Interop
 
                         var typeList = new List<string>(paramCount);
 
-                        foreach (Match match1 in Regex.Matches(typeListStr, @"\[(?<Type>.*?)\],?"))
-                            if (match1.Success)
-                                typeList.Add(match1.Groups["Type"].Value.Trim());
+                        foreach (Match typeMatch in Regex.Matches(typeListStr, @"\[(?<Type>.*?)\],?"))
+                            if (typeMatch.Success)
+                                typeList.Add(typeMatch.Groups["Type"].Value.Trim());
 
                         var genericTypes = new Type[typeList.Count];
 

@@ -183,11 +183,11 @@ namespace TeltaTro.MelsaNex.Interop
 
 			// Stays empty when there are no args. GetObjectArray returns null for zero args, and
 			// Activator treats that the same way.
-			object[] methodParams1 = new object[0]; // empty array
+			object[] constructorParams = new object[0]; // empty array
 			try
 			{
 				if(foundConstructor != null)
-					methodParams1 = GetObjectArray(args, foundConstructor.GetParameters());
+					constructorParams = GetObjectArray(args, foundConstructor.GetParameters());
 			}
 			catch(ArgumentException ae)
 			{
@@ -201,7 +201,7 @@ namespace TeltaTro.MelsaNex.Interop
 			try
 			{
 				// now call the constructor
-                object o = Activator.CreateInstance(type, methodParams1);
+                object o = Activator.CreateInstance(type, constructorParams);
 				InitReturnArg(o, returnArg);
 			}
 			catch(TargetInvocationException tie)
@@ -524,28 +524,28 @@ namespace TeltaTro.MelsaNex.Interop
                 for (int i = 0; i < args.Count; i++)
                 {
                     Type typeReq = pInfo[i].ParameterType;
-                    Arg argumnt = args[i];
+                    Arg argument = args[i];
                     object o;
 
                     // special case for array/struct
-                    if (argumnt is StructArg)
+                    if (argument is StructArg)
                     {
                         // The struct and array args are copied before conversion, so that
                         // converting them does not alter the caller's Arg.
-                        StructArg sArg = new StructArg((StructArg)argumnt);
+                        StructArg sArg = new StructArg((StructArg)argument);
                         o = sArg.GetObject(typeReq);
                     }
-                    else if (argumnt is ArrayArg)
+                    else if (argument is ArrayArg)
                     {
-                        ArrayArg aArg = new ArrayArg((ArrayArg)argumnt);
+                        ArrayArg aArg = new ArrayArg((ArrayArg)argument);
                         o = aArg.GetObject(typeReq);
                     }
                     else if (!typeReq.IsPrimitive && 
-                        (argumnt.ParamType == MbParamType.This || argumnt.ParamType == MbParamType.RefPtr))
+                        (argument.ParamType == MbParamType.This || argument.ParamType == MbParamType.RefPtr))
                     {
                         try
                         {
-                            o = _clrObjectList[(int)argumnt.GetObject(typeof(int))];
+                            o = _clrObjectList[(int)argument.GetObject(typeof(int))];
                         }
                         catch(KeyNotFoundException)
                         {
@@ -554,17 +554,17 @@ namespace TeltaTro.MelsaNex.Interop
                     }
                     else
                     {
-                        if (typeReq.IsEnum && argumnt.ParamType == MbParamType.Integer)
+                        if (typeReq.IsEnum && argument.ParamType == MbParamType.Integer)
                         {
-                            o = Enum.ToObject(typeReq, argumnt.GetObject(typeReq));
+                            o = Enum.ToObject(typeReq, argument.GetObject(typeReq));
                         }
                         else if (typeReq.FullName == "System.UIntPtr" || typeReq.FullName == "System.UIntPtr&")
                         {
-                            o = IntPtrConversion.GetUIntPtr((IntPtr)argumnt.GetObject(typeReq));
+                            o = IntPtrConversion.GetUIntPtr((IntPtr)argument.GetObject(typeReq));
                         }
                         else
                         {
-                            o = argumnt.GetObject(typeReq);
+                            o = argument.GetObject(typeReq);
                         }
                     }
                     objAry.Add(o);
